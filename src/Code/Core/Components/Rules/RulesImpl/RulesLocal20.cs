@@ -272,7 +272,7 @@ namespace BrariVan.Core.Rules.RulesImpl
 
             if (_observer != null)
             {
-               _observer.PostTryGetPolicy(dbSession, context, policyQuery, out resultPolicy);
+               _observer.PostTryGetPolicy(dbSession, context, policyQuery, ref resultPolicy);
             }
 
             Log.TraceOut(ServiceLoggingCategory, stopwatch);
@@ -395,7 +395,7 @@ namespace BrariVan.Core.Rules.RulesImpl
 
             if (_observer != null)
             {
-               _observer.PostIsDuplicatePolicyCriteria(dbSession, policy, out duplicatePolicy);
+               _observer.PostIsDuplicatePolicyCriteria(dbSession, policy, ref duplicatePolicy);
             }
 
             Log.TraceOut(ServiceLoggingCategory, stopwatch);

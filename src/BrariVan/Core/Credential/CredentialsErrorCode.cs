@@ -1,0 +1,7 @@
+namespace BrariVan.Core.Credential
+{
+    public enum CredentialsErrorCode
+    {
+        NoCredentialsInContext
+    }
+}

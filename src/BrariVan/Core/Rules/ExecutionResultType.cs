@@ -1,0 +1,7 @@
+namespace BrariVan.Core.Rules
+{
+    public enum ExecutionResultType
+    {
+        General
+    }
+}

@@ -1,0 +1,10 @@
+namespace BrariVan.Core.Security
+{
+    public static class SecurityFactory
+    {
+        public static Security GetInstance()
+        {
+            return new Security();
+        }
+    }
+}

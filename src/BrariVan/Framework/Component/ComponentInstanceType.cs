@@ -1,0 +1,7 @@
+namespace BrariVan.Framework.Component
+{
+    public enum ComponentInstanceType
+    {
+        Local
+    }
+}

@@ -1,0 +1,7 @@
+namespace BrariVan.Framework.Component
+{
+    public interface IComponentImpl
+    {
+        InstanceInformation GetInstanceInformation();
+    }
+}

@@ -1,0 +1,10 @@
+namespace BrariVan.Framework.Component
+{
+    public enum InstanceCreationStrategyType
+    {
+        None,
+        Singleton,
+        AlwaysCreate,
+        ThreadSingleton
+    }
+}

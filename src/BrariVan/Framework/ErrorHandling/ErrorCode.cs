@@ -1,0 +1,10 @@
+namespace BrariVan.Framework.ErrorHandling
+{
+    public enum ErrorCode
+    {
+        UnexpectedError,
+        ComponentInitializationError,
+        AuthenticationError,
+        PolicyNotFound
+    }
+}

@@ -1,0 +1,6 @@
+namespace BrariVan.Utility.Common
+{
+    public class Stopwatch : System.Diagnostics.Stopwatch
+    {
+    }
+}

@@ -1,0 +1,8 @@
+CREATE TABLE IF NOT EXISTS RulesPolicy
+(
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    Context TEXT NOT NULL,
+    Name TEXT NOT NULL,
+    Criteria TEXT NOT NULL,
+    Expression TEXT NOT NULL
+);
