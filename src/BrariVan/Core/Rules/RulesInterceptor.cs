@@ -1,3 +1,5 @@
+using System.Diagnostics;
+
 using BrariVan.Core.BOM.Rules;
 using BrariVan.Core.Credential;
 using BrariVan.Core.DataAccess;
@@ -5,6 +7,7 @@ using BrariVan.Core.DataAccess;
 namespace BrariVan.Core.Rules
 {
     // Stands between RulesLocal and the secure delegator; a class named in InterceptorClass derives from it
+    [DebuggerNonUserCode]
     public class RulesInterceptor
     {
         private SecurityCredentials _credentials = null;
