@@ -22,6 +22,9 @@ namespace BrariVan.Core.Rules
         // The context's policies by Id; null until they are read from the database again
         private ConcurrentDictionary<int, RulesPolicy> _policies = null;
 
+        // Loads and clears of the cache take turns, so no reader sees it cleared midway or loaded twice
+        private readonly object _policiesLock = new object();
+
         private ContextAuthority(string context)
         {
             _context = context;
@@ -37,17 +40,20 @@ namespace BrariVan.Core.Rules
         {
             get
             {
-                if (_policies == null)
+                lock (_policiesLock)
                 {
-                    using (DataAccessFactory daFactory = DataAccessFactory.GetInstance())
-                    using (DBSession dbSession = daFactory.CreateDBSession())
+                    if (_policies == null)
                     {
-                        _policies = new ConcurrentDictionary<int, RulesPolicy>(
-                            RulesPolicyDAO.Instance().FindPoliciesByContext(dbSession, _context).ToDictionary(policy => policy.Id));
+                        using (DataAccessFactory daFactory = DataAccessFactory.GetInstance())
+                        using (DBSession dbSession = daFactory.CreateDBSession())
+                        {
+                            _policies = new ConcurrentDictionary<int, RulesPolicy>(
+                                RulesPolicyDAO.Instance().FindPoliciesByContext(dbSession, _context).ToDictionary(policy => policy.Id));
+                        }
                     }
-                }
 
-                return _policies;
+                    return _policies;
+                }
             }
         }
 
@@ -133,7 +139,10 @@ namespace BrariVan.Core.Rules
         // The next read loads the context's policies from the database again, with what changed there meanwhile
         public void ForcePolicyCacheStaleCheck()
         {
-            _policies = null;
+            lock (_policiesLock)
+            {
+                _policies = null;
+            }
         }
 
         #endregion

@@ -632,7 +632,7 @@ namespace BrariVan.Core.Rules.RulesImpl
             }
          }
 
-         wrappedInstance.CreationStrategyType = InstanceCreationStrategy;
+         wrappedInstance.CreationStrategyType = ConfigurationManager.DeploymentSpec.InstanceCreationStrategy;
 
          return wrappedInstance;
       }
@@ -736,8 +736,6 @@ namespace BrariVan.Core.Rules.RulesImpl
               {
                   if (!_interceptorClassInitialized)
                   {
-                      _interceptorClassInitialized = true;
-
                       try
                       {
                           interceptorClassName = null;
@@ -755,6 +753,8 @@ namespace BrariVan.Core.Rules.RulesImpl
                                                             "Service Interceptor type: " + interceptorClassName);
                               }
                           }
+
+                          _interceptorClassInitialized = true;
                       }
                       catch (BaseException)
                       {
