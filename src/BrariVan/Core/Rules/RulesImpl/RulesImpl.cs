@@ -132,8 +132,8 @@ namespace BrariVan.Core.Rules.RulesImpl
         public override RulesPolicy CreatePolicy(DBSession dbSession, RulesPolicy policy)
         {
             ContextAuthority ruleAuthority = ContextAuthority.GetContextAuthority(policy.Context, GetComponentCredentials());
-            RulesPolicy creatednPolicy = ruleAuthority.CreatePolicy(dbSession, policy);
-            return creatednPolicy;
+            RulesPolicy createdPolicy = ruleAuthority.CreatePolicy(dbSession, policy);
+            return createdPolicy;
         }
 
         public override bool IsDuplicatePolicyCriteria(DBSession dbSession, RulesPolicy policy, out RulesPolicy duplicatePolicy)

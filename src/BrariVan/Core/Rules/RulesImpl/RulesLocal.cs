@@ -319,21 +319,21 @@ namespace BrariVan.Core.Rules.RulesImpl
 
       }
 
-      public override void DeletePolicy(DBSession dbSesion, RulesPolicy policy)
+      public override void DeletePolicy(DBSession dbSession, RulesPolicy policy)
       {
          try
          {
             Stopwatch stopwatch = Log.TraceIn(ServiceLoggingCategory);
             if (_observer != null)
             {
-               _observer.PreDeletePolicy(dbSesion, policy);
+               _observer.PreDeletePolicy(dbSession, policy);
             }
 
-            _interceptor.DeletePolicy(dbSesion, policy);
+            _interceptor.DeletePolicy(dbSession, policy);
 
             if (_observer != null)
             {
-               _observer.PostDeletePolicy(dbSesion, policy);
+               _observer.PostDeletePolicy(dbSession, policy);
             }
 
             Log.TraceOut(ServiceLoggingCategory, stopwatch);

@@ -108,12 +108,12 @@ namespace BrariVan.Core.Rules.RulesImpl
         }
 
         [DebuggerNonUserCode]
-        public void DeletePolicy(SecurityCredentials credentials, DBSession dbSesion, RulesPolicy policy)
+        public void DeletePolicy(SecurityCredentials credentials, DBSession dbSession, RulesPolicy policy)
         {
             try
             {
                 impl.SetClientCredentialsInContext(credentials);
-                impl.DeletePolicy(dbSesion, policy);
+                impl.DeletePolicy(dbSession, policy);
             }
             finally
             {
