@@ -738,7 +738,6 @@ namespace BrariVan.Core.Rules.RulesImpl
                   {
                       try
                       {
-                          interceptorClassName = null;
                           interceptorClassName
                              = Rules.ConfigurationManager.DeploymentSpec.InterceptorClass;
 
