@@ -39,7 +39,7 @@ namespace BrariVan.Tests
             _daFactory.Dispose();
         }
 
-        #region Jobs
+        #region Operations
 
         [Fact]
         public void OnInit_StartsTheImplementationBehindTheInterceptorOfTheSettings()
